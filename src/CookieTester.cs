@@ -184,6 +184,10 @@ namespace Scale_Tutor
 
         private void takeGuess(int cookiesToAdd)
         {
+            // An answered tub's timer stops here, so it cannot judge the tub again while its result is shown.
+            if (tubTimer != null)
+                tubTimer.Stop();
+
             double total = (cookiesToAdd*cookieWeight) + currentTub;
 
             // Both bounds are inclusive, so a total exactly on tubMinimum or tubMaximum counts as
