@@ -50,6 +50,7 @@ namespace Scale_Tutor
             Controls.Add(cookieWeightLabel);
 
             newTub();
+            this.FormClosed += new FormClosedEventHandler(CookieTester_FormClosed);
 
             // voeg de buttons toe
             for(int i = 1; i <= maxCookieDifference; i++)
@@ -154,6 +155,13 @@ namespace Scale_Tutor
                     tubTimer.Start();
                 }
             }
+        }
+
+        private void CookieTester_FormClosed(object sender, FormClosedEventArgs e)
+        {
+            // A tub's timer would go on sending tubs to the closed form, so it stops with the form.
+            if (tubTimer != null)
+                tubTimer.Stop();
         }
 
         private void tubTimer_Tick(object sender, EventArgs e)

@@ -124,6 +124,13 @@ namespace Scale_Tutor.Tests
                 Assert.Single(Boxes(1500, () => Answer(form, 105, "Send")));
                 Assert.Equal(2, Get(form, "correct"));
                 Assert.Equal(3, Get(form, "amountOfTubs"));
+
+                // Closed before the round ends, the form's tub is no longer sent.
+                form.Close();
+                Stopwatch closed = Stopwatch.StartNew();
+                while (closed.ElapsedMilliseconds < 1500)
+                    Application.DoEvents();
+                Assert.Equal(3, Get(form, "amountOfTubs"));
             }
         }
 
