@@ -196,7 +196,9 @@ namespace Scale_Tutor
             if (tubTimer != null)
                 tubTimer.Stop();
 
-            double total = (cookiesToAdd*cookieWeight) + currentTub;
+            // Rounded, as a cookie weight like 0.1 is not exact in binary and could otherwise put a
+            // total that lies on a bound just outside it.
+            double total = Math.Round((cookiesToAdd*cookieWeight) + currentTub, 10);
 
             // Both bounds are inclusive, so a total exactly on tubMinimum or tubMaximum counts as
             // correct.

@@ -93,6 +93,14 @@ namespace Scale_Tutor.Tests
                 Assert.Equal(2, Answer(form, 97.4, "Add 1"));
                 Assert.Equal(2, Answer(form, 112.6, "Take 1"));
             }
+
+            // A cookie of 0.1 is not exact in binary; these totals lie exactly on the ends.
+            using (CookieTester form = new CookieTester(0.1, 100.4, 105.1, 2, 0, false))
+            {
+                form.Show();
+                Assert.Equal(1, Answer(form, 104.9, "Add 2"));
+                Assert.Equal(2, Answer(form, 100.6, "Take 2"));
+            }
         }
 
         [Fact]
