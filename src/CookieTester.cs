@@ -16,7 +16,7 @@ namespace Scale_Tutor
         private int amountOfTubs = 0;
         private int correct = 0;
 
-        private Label cookieWeightLabel;
+        private Label tubWeightLabel;
         private double currentTub;
         private Timer tubTimer;
 
@@ -41,13 +41,13 @@ namespace Scale_Tutor
             this.timePerTub = timePerTub;
             this.showResultPerTub = showResultPerTub;
 
-            cookieWeightLabel = new Label();
-            cookieWeightLabel.Font = new Font(FontFamily.GenericSansSerif, 32);
-            cookieWeightLabel.AutoSize = true;
-            cookieWeightLabel.Text = "000.0";
-            cookieWeightLabel.SetBounds((this.Width / 2) - ((int)(cookieWeightLabel.Width / 1.5)), 32, 0, 0);
-            cookieWeightLabel.Refresh();
-            Controls.Add(cookieWeightLabel);
+            tubWeightLabel = new Label();
+            tubWeightLabel.Font = new Font(FontFamily.GenericSansSerif, 32);
+            tubWeightLabel.AutoSize = true;
+            tubWeightLabel.Text = "000.0";
+            tubWeightLabel.SetBounds((this.Width / 2) - ((int)(tubWeightLabel.Width / 1.5)), 32, 0, 0);
+            tubWeightLabel.Refresh();
+            Controls.Add(tubWeightLabel);
 
             newTub();
             this.FormClosed += new FormClosedEventHandler(CookieTester_FormClosed);
@@ -139,8 +139,8 @@ namespace Scale_Tutor
                 currentTub = GetRandomNumber(tubMinimum - (cookieWeight * maxCookieDifference), tubMaximum + (cookieWeight * maxCookieDifference));
 
                 amountOfTubs++;
-                cookieWeightLabel.Text = "" + currentTub;
-                cookieWeightLabel.Refresh();
+                tubWeightLabel.Text = "" + currentTub;
+                tubWeightLabel.Refresh();
 
                 if (timePerTub > 0)
                 {
