@@ -186,8 +186,7 @@ namespace Scale_Tutor
 
             // Rounded to one decimal so the label shows a weight like the scale would; both range
             // ends are inclusive.
-            double rand = Math.Round(random.NextDouble() * (maximum - minimum) + minimum, 1, MidpointRounding.AwayFromZero);
-            return rand;
+            return Math.Round(random.NextDouble() * (maximum - minimum) + minimum, 1, MidpointRounding.AwayFromZero);
         }
 
         private void takeGuess(int cookiesToAdd)
